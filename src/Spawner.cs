@@ -47,7 +47,8 @@ public class Spawner : MonoBehaviour
         {            
             int pos;
 
-            if (LastSpawn < 0)
+            // AttachBox needs a body to attach to, so an empty grid starts again at LowTwoFifth.
+            if (LastSpawn < 0 || TileManager.Singleton.Occupied.Count == 0)
             {
                 pos = Tilemap.LowTwoFifth;
                 Debug.Log($"First Spawn at {pos}");
