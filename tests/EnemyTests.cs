@@ -35,7 +35,7 @@ public class EnemyTests : SceneTest
         Assert.InRange(first.transform.position.y, -2f, start - 1);
 
         Run(1.5f);
-        var second = spawner.GetComponentsInChildren<Mover>().Last();
+        var second = spawner.GetComponentsInChildren<Mover>()[1];
         Assert.NotEqual(first, second);
         Assert.Equal(4, TilesOf(first).Length);
         Assert.Equal(4, TilesOf(second).Length);
