@@ -148,15 +148,15 @@ namespace UnityEngine
         internal static void Step()
         {
             var all = Colliders();
+            var bounds = all.Select(c => c.Bounds).ToList();
+            var bodies = all.Select(c => c.GetComponent<Rigidbody2D>() != null).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (var i = 0; i < all.Count; i++)
             {
                 for (var j = i + 1; j < all.Count; j++)
                 {
-                    Collider2D a = all[i], b = all[j];
-                    if (a.gameObject == b.gameObject || !a.Bounds.Overlaps(b.Bounds)) continue;
-                    if (a.GetComponent<Rigidbody2D>() == null && b.GetComponent<Rigidbody2D>() == null) continue;
-                    now.Add((a, b));
+                    if (all[i].gameObject == all[j].gameObject || !bounds[i].Overlaps(bounds[j])) continue;
+                    if (bodies[i] || bodies[j]) now.Add((all[i], all[j]));
                 }
             }
             foreach (var (a, b) in now)
