@@ -14,13 +14,18 @@ public class GameManager : MonoBehaviour
   private static GameManager _instance;
 
   /// <summary>
-  /// Lazily creates a bare GameManager when none exists; that instance has empty scene names, so
-  /// Play and QuitToMenu need the scene-configured one.
+  /// Falls back to the GameManager in the scene; only when none exists is a bare one created,
+  /// whose scene names are empty.
   /// </summary>
   public static GameManager Instance
   {
     get
     {
+      if (_instance == null)
+      {
+        _instance = FindObjectOfType<GameManager>();
+      }
+
       if (_instance == null)
       {
         _go       = new GameObject("GameManager");

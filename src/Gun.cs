@@ -108,10 +108,8 @@ public class Gun : MonoBehaviour
         {
           var prefab = Instantiate(ProjectilePrefab);
           projectile = prefab.GetComponent<Projectile>();
+          projectiles.Add(projectile);
         }
-        // Adds the projectile on every shot, reused ones included, so the list can hold
-        // duplicates.
-        projectiles.Add(projectile.GetComponent<Projectile>());
 
         projectile.transform.position = Spawn.position;
 

@@ -74,8 +74,8 @@ public class Health : MonoBehaviour
     CurrentHp -= amount;
     RoomManager.Singleton.AddScore((int)amount);
 
-    // Death needs HP strictly below zero; landing exactly on zero survives.
-    if (CurrentHp < 0)
+    // Death comes when HP reaches zero.
+    if (CurrentHp <= 0)
     {
       RoomManager.Singleton.EnemiesKilled += 1;
       RoomManager.Singleton.AddScore((int)MaxHp);

@@ -118,7 +118,8 @@ public class Portal : MonoBehaviour
   public void Connect([NotNull] Portal target)
   {
     Target = target;
-    // Connecting twice subscribes the target's OnEnter twice, moving the entity twice.
+    // Unsubscribed first so that connecting twice still moves the entity once.
+    Exited -= Target.OnEnter;
     Exited += Target.OnEnter;
     Debug.Log(string.Format("Portals connected: {0} to {1}", this, target));
   }

@@ -257,7 +257,7 @@ public class RoomManager : MonoBehaviour
         Debug.Log("RESET");
         // The old player is destroyed after a short delay of 0.2 seconds, while the new one is
         // spawned straight away at the entry portal.
-        Destroy(Player, 0.2f);
+        if (Player != null) { Destroy(Player.gameObject, 0.2f); }
 
         var player = Instantiate(PlayerPrefab, Enter.transform.position, Enter.transform.rotation, Enter.Room.transform);
 

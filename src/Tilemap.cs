@@ -288,8 +288,9 @@ public static class Tilemap
 
     public static int AttachBox([NotNull] List<int> body, int width, int height)
     {
+        if (body.Count == 0) { return -1; }
+
         System.Random rnd = new System.Random();
-        // Throws for an empty body because the start tile is picked before the count is checked.
         var start = body[rnd.Next(0, body.Count)];
         return AttachBox(body, start, width, height);
     }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,6 +64,8 @@ public class CombatTests : SceneTest
         Run(0.6f);
         Assert.Equal(6, rooms.ShotsFired);
         Assert.Equal(fired.OrderBy(p => p.GetHashCode()), Object.FindObjectsOfType<Projectile>().OrderBy(p => p.GetHashCode()));
+        var pool = typeof(Gun).GetField("projectiles", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Equal(3, ((List<Projectile>) pool.GetValue(rooms.Player.GetComponentInChildren<Gun>())).Count);
 
         var idle = rooms.Player.GetComponentsInChildren<Gun>()[1];
         Assert.False(idle.GetComponent<SpriteRenderer>().enabled);
@@ -97,7 +101,7 @@ public class CombatTests : SceneTest
         rooms.MultiplierTextBox = Add<Text>("Multiplier");
         rooms.HealthTextBox = Add<Text>("Health");
         rooms.HealthBarImage = Add<Image>("HealthBar");
-        var a = Body(new GameObject("A"), 3);
+        var a = Body(new GameObject("A"), 4);
         var b = Body(new GameObject("B"), 4);
         b.transform.position = new Vector3(5, 0, 0);
         b.Healthbar = Add<Image>("Bar");
@@ -112,7 +116,7 @@ public class CombatTests : SceneTest
         Assert.Equal(0, rooms.EnemiesKilled);
         a.ReceiveDamage(1);
         Assert.Equal(1, rooms.EnemiesKilled);
-        Assert.Equal(2 + 1 + 1 + 3, rooms.Score);
+        Assert.Equal(2 + 1 + 1 + 4, rooms.Score);
         Assert.False(a.GetComponent<SpriteRenderer>().enabled);
 
         Run(0.1f);
@@ -121,7 +125,7 @@ public class CombatTests : SceneTest
         Assert.Equal(1.11f, rooms.Multiplier, 4);
         Run(0.15f);
         Assert.True(a == null);
-        Assert.Equal("16", rooms.ScoreTextBox.text);
+        Assert.Equal("17", rooms.ScoreTextBox.text);
         Assert.Equal("2", rooms.EnemiesKilledTextBox.text);
         Assert.Equal("1", rooms.MultiplierTextBox.text);
         Assert.Equal("10", rooms.HealthTextBox.text);
@@ -134,13 +138,16 @@ public class CombatTests : SceneTest
     }
 
     [Fact]
-    public void StreakIsCappedAndOnlyBelowZeroKills()
+    public void StreakIsCappedAndZeroHpKills()
     {
         var rooms = Game();
-        var body = Body(new GameObject("Body"), 2);
+        var body = Body(new GameObject("Body"), 4);
         Run(0.1f);
         body.ReceiveDamage(2);
-        Assert.Equal(0, rooms.EnemiesKilled);
+        body.ReceiveDamage(2);
+        Assert.Equal(1, rooms.EnemiesKilled);
+        Run(0.3f);
+        Assert.True(body == null);
         rooms.Multiplier = 999;
         rooms.EnemiesKilled = 1;
         rooms.EnemiesKilled = 2;

@@ -92,5 +92,6 @@ public class EnemyTests : SceneTest
         }
 
         Assert.Equal(-1, Tilemap.AttachBox(new System.Collections.Generic.List<int>(), 136, 1, 1));
+        Assert.Equal(-1, Tilemap.AttachBox(new System.Collections.Generic.List<int>(), 1, 1));
     }
 }

@@ -93,6 +93,7 @@ public class MiscTests : SceneTest
         var menu = Add<GameManager>("GameManager");
         menu.GameSceneName = "Game";
         menu.MenuSceneName = "Menu";
+        Assert.Same(menu, GameManager.Instance);
         Assert.Equal((320, 480, false), (Screen.width, Screen.height, Screen.fullScreen));
 
         menu.Play();

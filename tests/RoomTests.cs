@@ -27,6 +27,12 @@ public class RoomTests : SceneTest
         Assert.True(story.enabled);
         Assert.False(rooms.GameOverUI.activeSelf);
 
+        // A reset while the player lives ends the old player's whole object.
+        var old = rooms.Player.gameObject;
+        rooms.Reset();
+        Run(0.3f);
+        Assert.True(old == null);
+
         UnityEngine.Object.Destroy(rooms.Player.gameObject);
         Run(0.1f);
         Assert.True(rooms.GameOverUI.activeSelf);
@@ -52,8 +58,9 @@ public class RoomTests : SceneTest
         var stayer = Body(new GameObject("Stayer"), 10).gameObject.AddComponent<Entity>();
         stayer.CanTravelThroughPortals = false;
         stayer.transform.position = new Vector3(-5, 0, 0);
-        int entered = 0, exited = 0;
+        int entered = 0, exited = 0, arrived = 0;
         walker.Entered += (sender, e) => entered++;
+        arrival.Entered += (sender, e) => arrived++;
         walker.Exited += (sender, e) => exited++;
         Run(0.1f);
 
@@ -61,7 +68,7 @@ public class RoomTests : SceneTest
         stayer.transform.position = new Vector3(5, 0, 0);
         Run(0.1f);
         Assert.Equal(1, exited);
-        Assert.NotEqual(0, entered);
+        Assert.Equal((1, 1), (entered, arrived));
         Assert.Equal(new Vector3(20, 3, 0), walker.transform.position);
         Assert.Equal(far.transform, walker.transform.parent);
         Assert.True(walker.gameObject.activeSelf);
