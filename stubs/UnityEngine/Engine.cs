@@ -41,15 +41,17 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.Now += deltaTime;
-            foreach (var m in Scripts())
+            // Scripts made during the frame are not started yet, so one list serves every pass.
+            var scripts = Scripts();
+            foreach (var m in scripts)
             {
                 if (m.Started || !Runs(m)) continue;
                 m.Started = true;
                 m.Send("Start");
             }
             Physics2D.Step();
-            foreach (var m in Scripts()) if (m.Started && Runs(m)) m.Send("Update");
-            foreach (var m in Scripts()) if (m.Started && Runs(m)) m.Send("LateUpdate");
+            foreach (var m in scripts) if (m.Started && Runs(m)) m.Send("Update");
+            foreach (var m in scripts) if (m.Started && Runs(m)) m.Send("LateUpdate");
             foreach (var p in Pending.Where(p => p.due <= Time.Now + 1e-6).ToList())
             {
                 Pending.Remove(p);
