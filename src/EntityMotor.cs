@@ -329,7 +329,8 @@ public class EntityMotor : MonoBehaviour
                 }
                 _redirectedImpulse.x += remainder * newXImp; 
                 _redirectedImpulse.y += remainder * newYImp;
-                _calcImpulse.x = 0;
+                // Horizontal travel is clamped to the gap, so the box ends up touching the wall.
+                _calcImpulse.x = xClosestDist * Mathf.Sign(_calcImpulse.x);
                 _calcImpulse.x += _redirectedImpulse.x;
                 _calcImpulse.y += _redirectedImpulse.y;
                 // Clearing the stored impulses keeps them from pushing into the wall again while
@@ -634,17 +635,17 @@ public class EntityMotor : MonoBehaviour
 
         if (LockX)
         {
-            calcDirection.x = transform.position.x;
+            calcDirection.x = 0;
         }
 
         if (LockY)
         {
-            calcDirection.y = transform.position.y;
+            calcDirection.y = 0;
         }
 
         if (LockZ)
         {
-            calcDirection.z = transform.position.z;
+            calcDirection.z = 0;
         }
 
         // Normalised, so the impulse always has length MoveForce whatever the input length. A zero
@@ -658,17 +659,17 @@ public class EntityMotor : MonoBehaviour
 
         if (LockX)
         {
-            calcDirection.x = transform.position.x;
+            calcDirection.x = 0;
         }
 
         if (LockY)
         {
-            calcDirection.y = transform.position.y;
+            calcDirection.y = 0;
         }
 
         if (LockZ)
         {
-            calcDirection.z = transform.position.z;
+            calcDirection.z = 0;
         }
         // Unlike Move, this adds the raw vector and still applies during a dash. The cast to
         // Vector2 drops z.
@@ -690,17 +691,17 @@ public class EntityMotor : MonoBehaviour
 
         if (LockX)
         {
-            calcDashDirection.x = transform.position.x;
+            calcDashDirection.x = 0;
         }
 
         if (LockY)
         {
-            calcDashDirection.y = transform.position.y;
+            calcDashDirection.y = 0;
         }
 
         if (LockZ)
         {
-            calcDashDirection.z = transform.position.z;
+            calcDashDirection.z = 0;
         }
 
         _dashing = true;
@@ -776,10 +777,10 @@ public class EntityMotor : MonoBehaviour
                    + $" {(Vector2.Dot(_xHits[1].normal, Vector2.up)):+0.00;-0.00; 0.00}"
                    + $" {(Vector2.Dot(_xHits[2].normal, Vector2.up)):+0.00;-0.00; 0.00}"
                    + $" {(Vector2.Dot(_xHits[3].normal, Vector2.up)):+0.00;-0.00; 0.00}\n"
-                   + $"y{(Vector2.Dot(_xHits[0].normal, Vector2.right)):+0.00;-0.00; 0.00}" 
-                   + $" {(Vector2.Dot(_xHits[1].normal, Vector2.right)):+0.00;-0.00; 0.00}"
-                   + $" {(Vector2.Dot(_xHits[2].normal, Vector2.right)):+0.00;-0.00; 0.00}"
-                   + $" {(Vector2.Dot(_xHits[3].normal, Vector2.right)):+0.00;-0.00; 0.00}\n"
+                   + $"y{(Vector2.Dot(_yHits[0].normal, Vector2.right)):+0.00;-0.00; 0.00}" 
+                   + $" {(Vector2.Dot(_yHits[1].normal, Vector2.right)):+0.00;-0.00; 0.00}"
+                   + $" {(Vector2.Dot(_yHits[2].normal, Vector2.right)):+0.00;-0.00; 0.00}"
+                   + $" {(Vector2.Dot(_yHits[3].normal, Vector2.right)):+0.00;-0.00; 0.00}\n"
 
                    + $"z {((_zHits[0].collider != null) ? 1 : 0)} " 
                    + $"{((_zHits[1].collider != null) ? 1 : 0)} " 

@@ -33,9 +33,10 @@ public class Flicker : MonoBehaviour
     // Each channel oscillates around the colour captured in Start, offset by up to Range scaled by
     // a random factor in [1-Noise, 1]; green and blue use slightly higher frequencies so the
     // channels drift out of phase.
-    var c = new Color(_r + Mathf.Sin(Time.time          * Rate * 360f)                 * Range * Random.Range(1f - Noise, 1f),
-                      _g + Mathf.Sin(Time.time          * Rate * (360f + PhaseOffset)) * Range * Random.Range(1f - Noise, 1f),
-                      _b + Mathf.Sin(Time.time          * Rate * (360f + (PhaseOffset * 2f)))          * Range * Random.Range(1f - Noise, 1f));
+    var c = new Color(_r + Mathf.Sin(Time.time          * Rate * 360f * Mathf.Deg2Rad)                 * Range * Random.Range(1f - Noise, 1f),
+                      _g + Mathf.Sin(Time.time          * Rate * (360f + PhaseOffset) * Mathf.Deg2Rad) * Range * Random.Range(1f - Noise, 1f),
+                      _b + Mathf.Sin(Time.time          * Rate * (360f + (PhaseOffset * 2f)) * Mathf.Deg2Rad)          * Range * Random.Range(1f - Noise, 1f),
+                      _sprite.color.a);
 
     _sprite.color = c;
   }

@@ -56,8 +56,8 @@ public class Mover : MonoBehaviour
     }
     else
     {
-      // Random.Range with int bounds 0 and 1 always returns 0, so the hint is always 136.
-      b = Tilemap.AttachBox(occupied, 136 + (Random.Range(0, 1) * 16) + Random.Range(0, 1), Size.x, Size.y);
+      // The int upper bound of Random.Range is excluded, so the hint is one of 136, 137, 152 and 153.
+      b = Tilemap.AttachBox(occupied, 136 + (Random.Range(0, 2) * 16) + Random.Range(0, 2), Size.x, Size.y);
       // A negative result leaves the tiles and timer unchanged, so the search is retried next
       // frame.
       if (b < 0)

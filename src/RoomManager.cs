@@ -189,7 +189,7 @@ public class RoomManager : MonoBehaviour
             foreach (var room in rooms)
             {
                 // Every room found in the scene is moved under this manager and its portals are
-                // wired to EntityTravel.
+                // wired to EntityTravel, once however often Init runs.
                 room.transform.parent = transform;
                 
                 Rooms.Add(room);
@@ -198,6 +198,7 @@ public class RoomManager : MonoBehaviour
 
                 foreach (var portal in room.Portals)
                 {
+                    portal.Exited -= EntityTravel;
                     portal.Exited += EntityTravel;
                 }
             }

@@ -33,7 +33,7 @@ public class SmoothFollow : MonoBehaviour
         // toward it.
         if (!LockX && diff.magnitude > 20)
         {            
-            transform.position = new Vector3(Target.transform.position.x, Target.transform.position.y, transform.position.z);
+            transform.position = new Vector3(Target.transform.position.x, transform.position.y, transform.position.z);
         }
 
         if (!LockY && diff.magnitude > 20)
@@ -109,11 +109,12 @@ public class SmoothFollow : MonoBehaviour
             Infobox.text = $"DST: {diff}";
         }
 
-        // Position is snapped to a grid of 1/scale units. Example: with scale 32, x = 1.04 becomes
+        // Position is snapped to the nearest point of a grid of 1/scale units, so a step of half a
+        // grid cell or more moves the camera either way. Example: with scale 32, x = 1.04 becomes
         // 33/32 = 1.03125.
         transform.position = new Vector3(
-            Mathf.Floor(transform.position.x * scale) / scale,
-            Mathf.Floor(transform.position.y * scale) / scale,
-            Mathf.Floor(transform.position.z * scale) / scale);
+            Mathf.Round(transform.position.x * scale) / scale,
+            Mathf.Round(transform.position.y * scale) / scale,
+            Mathf.Round(transform.position.z * scale) / scale);
     }
 }

@@ -96,8 +96,14 @@ public static class Tilemap
     [NotNull]
     public static List<int> GetArea(int x, int y, int width, int height) => GetArea(GetIdx(x, y), width, height);
 
+    /// <summary>
+    /// A box on the top row or left column has no tile beyond that edge, so its frame starts on the
+    /// box's own row or column; GetInsideFrame counts those grid-edge tiles as frame.
+    /// </summary>
     [NotNull]
-    public static List<int> GetOutsideFrame(int idx, int width, int height) => GetInsideFrame(GetNorthWest(idx), width + 2, height + 2);
+    public static List<int> GetOutsideFrame(int idx, int width, int height) => GetInsideFrame(
+        GetIdx(Math.Max(GetCol(idx) - 1, FirstCol), Math.Max(GetRow(idx) - 1, FirstRow)),
+        width + 1 + Math.Min(GetCol(idx), 1), height + 1 + Math.Min(GetRow(idx), 1));
 
     [NotNull]
     public static List<int> GetInsideFrame(int idx, int width, int height)

@@ -70,6 +70,8 @@ public class EnemyTests : SceneTest
         var frame = Tilemap.GetInsideFrame(17, 3, 3);
         Assert.Equal(new[] { 17, 18, 19, 33, 35, 49, 50, 51 }, frame);
         Assert.Equal(frame, Tilemap.GetOutsideFrame(34, 1, 1));
+        Assert.Equal(new[] { 16, 17, 32, 33, 48, 49 }, Tilemap.GetOutsideFrame(32, 1, 1));
+        Assert.Equal(new[] { 4, 5, 6, 20, 21, 22 }, Tilemap.GetOutsideFrame(5, 1, 1));
 
         Assert.Equal(new[] { 1, 16 }, Tilemap.GetOrthoNeighbours(0));
         Assert.Equal(new[] { 17 }, Tilemap.GetDiagonalNeighbours(0));

@@ -16,7 +16,7 @@ public class MiscTests : SceneTest
         camera.Speed = 10;
 
         Run(0.1f);
-        Assert.Equal(new Vector3(1 / 32f, 0, 0), camera.transform.position);
+        Assert.Equal(new Vector3(1 / 16f, 0, 0), camera.transform.position);
 
         target.transform.position = new Vector3(5, 0, 0);
         Run(0.1f);
@@ -27,6 +27,17 @@ public class MiscTests : SceneTest
         target.transform.position = new Vector3(30, 10, 0);
         Engine.Frame(1 / 60f);
         Assert.Equal(new Vector3(30, 10, 0), camera.transform.position);
+
+        // A step under one grid cell still follows at the default speed.
+        camera.Speed = 1;
+        target.transform.position = new Vector3(35, 10, 0);
+        Run(0.5f);
+        Assert.InRange(camera.transform.position.x, 30.5f, 33f);
+
+        camera.LockY = true;
+        target.transform.position = new Vector3(60, 0, 0);
+        Engine.Frame(1 / 60f);
+        Assert.Equal(new Vector3(60, 10, 0), camera.transform.position);
     }
 
     [Fact]

@@ -24,17 +24,24 @@ public class MotorTests : SceneTest
     }
 
     [Fact]
-    public void MoveStopsShortOfAWall()
+    public void MoveStopsAtAWall()
     {
         var wall = Add<BoxCollider2D>("Wall", 5, 0);
         wall.size = new Vector2(1, 4);
         wall.gameObject.layer = Obstacles;
         var motor = Motor(0, 0);
+        var locked = Motor(0, 10);
+        locked.LockY = true;
 
         Frames(1);
         motor.Move(Vector3.right);
+        locked.Move(new Vector3(1, 1, 0));
+        locked.Force(Vector3.up);
         Frames(60);
-        Assert.InRange(motor.transform.position.x, 2.5f, 4f);
+        Assert.InRange(motor.transform.position.x, 3.95f, 4f);
+        // A locked axis takes no part in the direction.
+        Assert.InRange(locked.transform.position.x, 10f, 17f);
+        Assert.True(locked.transform.position.y < 10);
     }
 
     [Fact]
@@ -42,13 +49,17 @@ public class MotorTests : SceneTest
     {
         var moved = Motor(0, 0);
         var dashed = Motor(0, 50);
+        var locked = Motor(0, -50);
+        locked.LockY = true;
         Frames(1);
         moved.Move(Vector3.right);
         dashed.Dash(Vector3.right);
+        locked.Dash(new Vector3(1, 1, 0));
         Frames(1, () => dashed.Move(Vector3.left));
         Frames(30);
         Assert.InRange(moved.transform.position.x, 10f, 17f);
         Assert.InRange(dashed.transform.position.x, 40f, 51f);
+        Assert.InRange(locked.transform.position.x, 40f, 51f);
 
         var x = dashed.transform.position.x;
         Frames(10, () => dashed.Move(Vector3.left));
